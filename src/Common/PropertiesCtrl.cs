@@ -32,6 +32,7 @@ namespace Valmebex.ATSMS.Remote.Common
         #region Constructors & Destructor
         public PropertiesCtrl()
         {
+            InitializeComponent();
             _ = Handle;
         }
 		

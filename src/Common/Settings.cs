@@ -138,6 +138,9 @@ namespace Valmebex.ATSMS.Remote.Common
 		}
 		public void Write(string xPath, String value)
 		{
+			if (!m_Loaded)
+				Load();
+
 			// Paths are relative to the root, so "Main/Size" means settings/Main/Size.
 			XmlNode node = m_XMLDocument.SelectSingleNode("settings/" + xPath);
 			if (node == null)

@@ -437,6 +437,7 @@ namespace Valmebex.ATSMS.Remote.SMS
             int len = 0;
             while (strPDUData.Length > 0 && strPDUData[strPDUData.Length - 1 - len] == '\n')
                 len++;
+            strPDUData = strPDUData.Substring(0, strPDUData.Length - len);
 
             byte pBAValue = 0; // keep high bits so we can apply them
             // Only whole hex pairs are converted; a trailing odd character is ignored.
