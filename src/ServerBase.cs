@@ -84,7 +84,9 @@ namespace Valmebex.ATSMS.Remote
 
                 m_Channel = new TcpChannel(channelProperties, clientProvider, serverProvider);
                 ChannelServices.RegisterChannel(m_Channel, false);
-                RemotingConfiguration.RegisterWellKnownServiceType(typeof(ServerPortal), "ServerPortal", WellKnownObjectMode.Singleton);
+                // Mono refuses a second registration of the URI, as Unregister then Register again makes.
+                if (!Array.Exists(RemotingConfiguration.GetRegisteredWellKnownServiceTypes(), entry => entry.ObjectUri == "ServerPortal"))
+                    RemotingConfiguration.RegisterWellKnownServiceType(typeof(ServerPortal), "ServerPortal", WellKnownObjectMode.Singleton);
             }
             catch( Exception ex )
             {
