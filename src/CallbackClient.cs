@@ -27,25 +27,30 @@ namespace Valmebex.ATSMS.Remote
             return null;
         }
 
+        // BeginInvoke takes a delegate with a single target, so each handler is started on its
+        // own and hands itself on to its EndInvoke.
         public void UpdateSMSStatus(ATSMSMessage.MessageType type, List<ATSMSMessage> msgs, ATSMSMessage.MessageStatus newStatus)
         {
             if( SMSStatusChanged != null )
             {
-                SMSStatusChanged.BeginInvoke(type, msgs, newStatus, new AsyncCallback(EndSMSUpdate), null);
+                foreach (SMSStatusChangedHandler handler in SMSStatusChanged.GetInvocationList())
+                    handler.BeginInvoke(type, msgs, newStatus, new AsyncCallback(EndSMSUpdate), handler);
             }
         }
         public void UpdateModemStatus(String status)
         {
             if (ModemStatusChanged != null)
             {
-                ModemStatusChanged.BeginInvoke(status, new AsyncCallback(EndModemStatusUpdate), null);
+                foreach (ModemStatusChangedHandler handler in ModemStatusChanged.GetInvocationList())
+                    handler.BeginInvoke(status, new AsyncCallback(EndModemStatusUpdate), handler);
             }
         }
         public void Update(ServerProperties.BaseProperties properties)
         {
             if (UpdateProperties != null)
             {
-                UpdateProperties.BeginInvoke(properties, new AsyncCallback(EndUpdate), null);
+                foreach (UpdatePropertiesHandler handler in UpdateProperties.GetInvocationList())
+                    handler.BeginInvoke(properties, new AsyncCallback(EndUpdate), handler);
             }
         }
         
@@ -56,7 +61,8 @@ namespace Valmebex.ATSMS.Remote
 			{
                 if (SMSMessageReceived != null)
                 {
-                    SMSMessageReceived.BeginInvoke(type, msg, new AsyncCallback(EndSMSSend), null);
+                    foreach (SMSMessageHandler handler in SMSMessageReceived.GetInvocationList())
+                        handler.BeginInvoke(type, msg, new AsyncCallback(EndSMSSend), handler);
                 }
                 hasHandlers = true;
             }
@@ -68,7 +74,8 @@ namespace Valmebex.ATSMS.Remote
             Boolean hasHandlers = false;
             if (ArchiveSMSMessageReceived != null)
             {
-                ArchiveSMSMessageReceived.BeginInvoke(filename, type, msg, new AsyncCallback(EndArchiveSMSMessage), null);
+                foreach (ArchiveSMSMessageHandler handler in ArchiveSMSMessageReceived.GetInvocationList())
+                    handler.BeginInvoke(filename, type, msg, new AsyncCallback(EndArchiveSMSMessage), handler);
                 hasHandlers = true;
             }
 
@@ -79,24 +86,28 @@ namespace Valmebex.ATSMS.Remote
         {
 			if( MessageReceived != null )
 			{
-                MessageReceived.BeginInvoke(msg, new AsyncCallback(EndSend), null);
+                foreach (MessageHandler handler in MessageReceived.GetInvocationList())
+                    handler.BeginInvoke(msg, new AsyncCallback(EndSend), handler);
 			}
 		}
 
         public void UpdateSignalStrength(Single signalStrength) 
         {
             if (SignalStrengthChanged != null) {
-                SignalStrengthChanged.BeginInvoke(signalStrength, new AsyncCallback(EndSignalStrength), null);
+                foreach (SignalStrengthChangedHandler handler in SignalStrengthChanged.GetInvocationList())
+                    handler.BeginInvoke(signalStrength, new AsyncCallback(EndSignalStrength), handler);
 			}
         }
         public void UpdateNetworOperator(String operatorName) {
             if (NetworkOperatorChanged != null) {
-                NetworkOperatorChanged.BeginInvoke(operatorName, new AsyncCallback(EndNetworOperator), null);
+                foreach (NetworOperatorChangedHandler handler in NetworkOperatorChanged.GetInvocationList())
+                    handler.BeginInvoke(operatorName, new AsyncCallback(EndNetworOperator), handler);
 			}
         }
         public void UpdateRegistrationStatus(String status, Boolean isRegistered) {
             if (RegistrationStatusChanged != null) {
-                RegistrationStatusChanged.BeginInvoke(status, isRegistered, new AsyncCallback(EndRegistrationStatus), null);
+                foreach (RegistrationStatusChangedHandler handler in RegistrationStatusChanged.GetInvocationList())
+                    handler.BeginInvoke(status, isRegistered, new AsyncCallback(EndRegistrationStatus), handler);
             }
         }
         #region private end
@@ -106,52 +117,52 @@ namespace Valmebex.ATSMS.Remote
                 return;
             if (SMSStatusChanged.GetInvocationList().Length == 0)
                 return;
-            SMSStatusChanged.EndInvoke(ar);
+            ((SMSStatusChangedHandler)ar.AsyncState).EndInvoke(ar);
         }
         private void EndUpdate(IAsyncResult ar)
         {
             if (UpdateProperties == null)
                 return;
-            UpdateProperties.EndInvoke(ar);
+            ((UpdatePropertiesHandler)ar.AsyncState).EndInvoke(ar);
         }
         private void EndModemStatusUpdate(IAsyncResult ar)
         {
             if (ModemStatusChanged == null)
                 return;
-            ModemStatusChanged.EndInvoke(ar);
+            ((ModemStatusChangedHandler)ar.AsyncState).EndInvoke(ar);
         }
         private void EndSend(IAsyncResult ar)
         {
             if( MessageReceived == null )
 	            return;
-            MessageReceived.EndInvoke(ar);                
+            ((MessageHandler)ar.AsyncState).EndInvoke(ar);                
         }
         private void EndSMSSend(IAsyncResult ar)
         {
 			if( SMSMessageReceived == null )
 				return;
-			SMSMessageReceived.EndInvoke(ar);
+			((SMSMessageHandler)ar.AsyncState).EndInvoke(ar);
         }
         private void EndArchiveSMSMessage(IAsyncResult ar)
         {
             if (ArchiveSMSMessageReceived == null)
                 return;
-            ArchiveSMSMessageReceived.EndInvoke(ar);
+            ((ArchiveSMSMessageHandler)ar.AsyncState).EndInvoke(ar);
         }
         private void EndSignalStrength(IAsyncResult ar) {
             if (SignalStrengthChanged == null)
                 return;
-            SignalStrengthChanged.EndInvoke(ar);
+            ((SignalStrengthChangedHandler)ar.AsyncState).EndInvoke(ar);
         }
         private void EndNetworOperator(IAsyncResult ar) {
             if (NetworkOperatorChanged == null)
                 return;
-            NetworkOperatorChanged.EndInvoke(ar);
+            ((NetworOperatorChangedHandler)ar.AsyncState).EndInvoke(ar);
         }
         private void EndRegistrationStatus(IAsyncResult ar) {
             if (RegistrationStatusChanged == null)
                 return;
-            RegistrationStatusChanged.EndInvoke(ar);
+            ((RegistrationStatusChangedHandler)ar.AsyncState).EndInvoke(ar);
         }
         #endregion
     }

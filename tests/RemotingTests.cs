@@ -109,15 +109,18 @@ namespace Valmebex.ATSMS.Remote.Tests
             using (TestServer server = new TestServer(18104)) {
                 BlockingCollection<String> events = new BlockingCollection<String>();
                 CallbackClient client = new CallbackClient("gui");
-                client.SMSStatusChanged += (type, msgs, status) => events.Add("status " + type + " " + msgs[0] + " " + status);
-                client.ModemStatusChanged += status => events.Add("modem " + status);
-                client.UpdateProperties += properties => events.Add("properties " + ((ModemProperties)properties).Operator);
-                client.MessageReceived += msg => events.Add("message " + msg);
-                client.SMSMessageReceived += (type, msg) => events.Add("sms " + type + " " + msg);
-                client.ArchiveSMSMessageReceived += (file, type, msg) => events.Add("archive " + file + " " + type + " " + msg);
-                client.SignalStrengthChanged += strength => events.Add("signal " + strength);
-                client.RegistrationStatusChanged += (status, registered) => events.Add("registration " + status + " " + registered);
-                client.NetworkOperatorChanged += name => events.Add("operator " + name);
+                // Two handlers an event: each must get the broadcast.
+                for (int i = 0; i < 2; i++) {
+                    client.SMSStatusChanged += (type, msgs, status) => events.Add("status " + type + " " + msgs[0] + " " + status);
+                    client.ModemStatusChanged += status => events.Add("modem " + status);
+                    client.UpdateProperties += properties => events.Add("properties " + ((ModemProperties)properties).Operator);
+                    client.MessageReceived += msg => events.Add("message " + msg);
+                    client.SMSMessageReceived += (type, msg) => events.Add("sms " + type + " " + msg);
+                    client.ArchiveSMSMessageReceived += (file, type, msg) => events.Add("archive " + file + " " + type + " " + msg);
+                    client.SignalStrengthChanged += strength => events.Add("signal " + strength);
+                    client.RegistrationStatusChanged += (status, registered) => events.Add("registration " + status + " " + registered);
+                    client.NetworkOperatorChanged += name => events.Add("operator " + name);
+                }
                 server.Connect().RegisterClient(client);
 
                 ATSMSMessage sms = new ATSMSMessage("+12345", "hello", MessageStatus.Send);
@@ -133,12 +136,12 @@ namespace Valmebex.ATSMS.Remote.Tests
 
                 List<String> received = new List<String>();
                 String e;
-                while (received.Count < 9 && events.TryTake(out e, 5000))
+                while (received.Count < 18 && events.TryTake(out e, 5000))
                     received.Add(e);
                 received.Sort(StringComparer.Ordinal);
                 Assert.Equal(new[] { "archive archive.xml Send hello", "message ready", "modem Connected",
                                      "operator Pelephone", "properties CellCom", "registration Registered True",
-                                     "signal 12", "sms Received hello", "status Send hello Sent" }, received);
+                                     "signal 12", "sms Received hello", "status Send hello Sent" }.SelectMany(line => new[] { line, line }), received);
             }
         }
 
