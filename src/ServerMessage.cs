@@ -1,6 +1,7 @@
 using System;
 
 using System.Diagnostics;
+using System.Globalization;
 
 namespace Valmebex.ATSMS.Remote
 {
@@ -161,9 +162,10 @@ namespace Valmebex.ATSMS.Remote
 
 		public static string Pack(ServerMessage msg)
 		{
-			// Five fields, with no time. A tab inside any field shifts the fields on the reading
-			// side.
-			return string.Format("{0}\t{1}\t{2}\t{3}\t{4}",
+			// The full form that Unpack reads: time, type, an empty field, source, logger type, text
+			// and extra info. A tab inside any field shifts the fields on the reading side.
+			return string.Format("{0}\t{1}\t\t{2}\t{3}\t{4}\t{5}",
+				msg.m_DateTime.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture),
 				msg.m_Type.ToString(),
 				msg.m_Source.ToString(),
 				msg.m_LoggerType,
@@ -176,12 +178,12 @@ namespace Valmebex.ATSMS.Remote
 			try
 			{
 				string[] s = src.Split('\t');
-				// Two or three fields is the short form: time, type, text.
+				// Two or three fields is the short form: time, type and, with three, text.
 				if (s.Length < 4 & s.Length > 1) // first version of logger and client messages
 				{
 					msg.m_DateTime = GetDate(s[0]);
 					msg.m_Type = (MessageType)Enum.Parse(typeof(MessageType), s[1]);
-					msg.m_Msg = s[2];
+					msg.m_Msg = s.Length > 2 ? s[2] : "";
 					return msg;
 				}
 				// Full form: index 2 is skipped, and 3 to 6 hold source, logger type, text and

@@ -6,9 +6,11 @@ namespace Valmebex.ATSMS.Remote.Tests
     public class ServerMessageTests
     {
         [Fact]
-        public void PackWritesFiveFieldsWithNoTime() {
-            ServerMessage msg = new ServerMessage(ServerMessage.SourceType.Modem, "text", ServerMessage.MessageType.Warning) { LoggerType = "GUI", AdditionalInfo = "info" };
-            Assert.Equal("Warning\tModem\tGUI\ttext\tinfo", ServerMessage.Pack(msg));
+        public void UnpackReadsBackWhatPackWrites() {
+            ServerMessage msg = new ServerMessage(ServerMessage.SourceType.Modem, "text", ServerMessage.MessageType.Warning) { LoggerType = "GUI", AdditionalInfo = "info", Time = new DateTime(2002, 8, 26, 19, 37, 41) };
+            ServerMessage unpacked = ServerMessage.Unpack(ServerMessage.Pack(msg));
+            Assert.Equal(new object[] { msg.Time, msg.MsgType, msg.Source, msg.LoggerType, msg.Message, msg.AdditionalInfo },
+                         new object[] { unpacked.Time, unpacked.MsgType, unpacked.Source, unpacked.LoggerType, unpacked.Message, unpacked.AdditionalInfo });
         }
 
         [Fact]
