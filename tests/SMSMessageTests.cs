@@ -25,6 +25,7 @@ namespace Valmebex.ATSMS.Remote.Tests
             Assert.Equal("+31641600986", msg.PhoneNumber);
             Assert.Equal(new DateTime(2002, 8, 26, 19, 37, 41), msg.DateTime);
             Assert.Equal("Hello World!", msg.Message);
+            Assert.Equal("Hi", new ATSMSMessage(PDU.Substring(0, 36) + "08208062917314080400480069", 0, MessageStatus.Received).Message);
         }
 
         [Fact]
@@ -33,6 +34,7 @@ namespace Valmebex.ATSMS.Remote.Tests
             Assert.True(msg.IsBinary);
             Assert.Equal(new byte[] { 0x48, 0x65, 0x6C, 0x6C, 0x6F }, msg.GetBinaryMessage());
             Assert.Equal(new byte[] { 0x48, 0x65, 0x6C, 0x6C, 0x6F }, ATSMSMessage.PDUStringToArray("48656C6C6F\n\n"));
+            Assert.Empty(ATSMSMessage.PDUStringToArray("\n\n"));
         }
 
         [Fact]
@@ -56,6 +58,9 @@ namespace Valmebex.ATSMS.Remote.Tests
             Assert.True(loaded.Load(XmlReader.Create(new StringReader(text.ToString()))));
             Assert.Equal(new object[] { msg.PhoneNumber, msg.DateTime, msg.Message, msg.ID, msg.Status, msg.Note, msg.LoggerType },
                          new object[] { loaded.PhoneNumber, loaded.DateTime, loaded.Message, loaded.ID, loaded.Status, loaded.Note, loaded.LoggerType });
+            loaded = new ATSMSMessage();
+            Assert.True(loaded.Load(XmlReader.Create(new StringReader(doc.OuterXml))));
+            Assert.Equal(new object[] { msg.DateTime, msg.ID, msg.Status, msg.LoggerType }, new object[] { loaded.DateTime, loaded.ID, loaded.Status, loaded.LoggerType });
             Assert.False(new ATSMSMessage().Load(XmlReader.Create(new StringReader(text.ToString().Replace(">Sent<", ">Lost<")))));
         }
 
@@ -83,6 +88,8 @@ namespace Valmebex.ATSMS.Remote.Tests
             Assert.Equal("11", submit.GetFirstOctetValue());
             Assert.Equal("00", submit.GetValidityPeriod(0));
             Assert.Equal("01", submit.GetFirstOctetValue());
+            Assert.Equal("C9", submit.GetValidityPeriod(63));
+            Assert.Equal("FF", submit.GetValidityPeriod(500));
             Assert.Equal("128,64,32,1", new Deliver(0xE5).Pack());
         }
 

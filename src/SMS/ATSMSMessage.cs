@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.ComponentModel;
 using System.Globalization;
+using System.Text;
 
 namespace Valmebex.ATSMS.Remote.SMS
 {
@@ -435,7 +436,7 @@ namespace Valmebex.ATSMS.Remote.SMS
         {
             // Some clients add multiple '\n' to end... dunno why
             int len = 0;
-            while (strPDUData.Length > 0 && strPDUData[strPDUData.Length - 1 - len] == '\n')
+            while (strPDUData.Length > len && strPDUData[strPDUData.Length - 1 - len] == '\n')
                 len++;
             strPDUData = strPDUData.Substring(0, strPDUData.Length - len);
 
@@ -599,9 +600,11 @@ namespace Valmebex.ATSMS.Remote.SMS
                 int intCenterLength = Convert.ToInt32(strPDU.Substring(index, 2), 16);
                 // The index = index + n inside each Substring moves the cursor before reading. The
                 // fields must therefore be read in exactly this order.
-                byte ToA = Convert.ToByte(strPDU.Substring(index = index + 2, 2), 16);
+                // A zero length means no centre information: no type-of-address octet and no
+                // number follow it.
+                byte ToA = intCenterLength == 0 ? (byte)0 : Convert.ToByte(strPDU.Substring(index = index + 2, 2), 16);
                 TypeOfAddress typeOfAddress = new TypeOfAddress(ToA);
-                intCenterLength = (intCenterLength * 2) - 2;
+                intCenterLength = Math.Max((intCenterLength * 2) - 2, 0);
 
                 if ((intCenterLength % 2) != 0)
                     intCenterLength++;
@@ -624,7 +627,10 @@ namespace Valmebex.ATSMS.Remote.SMS
                 string sProTo = strPDU.Substring(index=index + intMessageLength, 2);
 
                 int nMsgCodingMode = Convert.ToInt32(strPDU.Substring(index=index + 2, 2), 16);
-                m_IsBinary = (nMsgCodingMode == 4); // this is only valid for cell-broadcast(CBM), not sms message.
+                // The coding groups 00xx, 01xx and 1111 give the alphabet in bits 3-2 (00 7-bit
+                // default, 01 8-bit data, 10 UCS2); group 1110 is UCS2 and 1100-1101 the default.
+                int nAlphabet = (nMsgCodingMode & 0xF0) == 0xE0 ? 2 : (nMsgCodingMode & 0xE0) == 0xC0 ? 0 : (nMsgCodingMode >> 2) & 3;
+                m_IsBinary = (nAlphabet == 1);
 
                 // The timestamp is 7 octets, which is 14 hex characters, and the length of the
                 // user data follows it.
@@ -636,6 +642,8 @@ namespace Valmebex.ATSMS.Remote.SMS
                 // string back into bytes.
                 if (m_IsBinary)
                     m_strMessage = strPDU.Substring(index, strPDU.Length - index);
+                else if (nAlphabet == 2)
+                    m_strMessage = Encoding.BigEndianUnicode.GetString(GetBytes(strPDU.Substring(index), 16), 0, messageLength); // length in octets
                 else
                 {
                     m_strMessage = this.Decode7BitData(strPDU.Substring(index, strPDU.Length - index), messageLength);
@@ -699,35 +707,37 @@ namespace Valmebex.ATSMS.Remote.SMS
                 {
                     if (xmlReader.NodeType == XmlNodeType.Element)
                     {
+                        // ReadString leaves the reader on the element's end tag, so the loop's
+                        // Read reaches the next element with or without whitespace between.
                         switch (xmlReader.Name)
                         {
                             case "PhoneNumber":
-                                this.PhoneNumber = xmlReader.ReadElementContentAsString();
+                                this.PhoneNumber = xmlReader.ReadString();
                             break;
                             case "DateTime":
-                                string strDate = xmlReader.ReadElementContentAsString();
+                                string strDate = xmlReader.ReadString();
                                 this.DateTime = DateTime.ParseExact(strDate, DateTimeFormat, CultureInfo.InvariantCulture); 
                             break;
                             case "Message":
-                                this.Message = xmlReader.ReadElementContentAsString();
+                                this.Message = xmlReader.ReadString();
                             break;
                             case "ID":
-                                this.ID = xmlReader.ReadElementContentAsString();
+                                this.ID = xmlReader.ReadString();
                             break;
                             case "IsBinary":
-                                this.IsBinary = Convert.ToBoolean(xmlReader.ReadElementContentAsString());
+                                this.IsBinary = Convert.ToBoolean(xmlReader.ReadString());
                             break;
                             case "Status":
                                 // Status is stored by enum name, so renaming a MessageStatus
                                 // member makes older XML fail to load. Setting it here also raises
                                 // a change notification.
-                                this.Status = (MessageStatus)Enum.Parse(typeof(MessageStatus), xmlReader.ReadElementContentAsString());
+                                this.Status = (MessageStatus)Enum.Parse(typeof(MessageStatus), xmlReader.ReadString());
                             break;
                             case "Note":
-                                this.Note = xmlReader.ReadElementContentAsString();
+                                this.Note = xmlReader.ReadString();
                             break;
                             case "LoggerType":
-                                this.LoggerType = xmlReader.ReadElementContentAsString();
+                                this.LoggerType = xmlReader.ReadString();
                             break;
                         }
                     }

@@ -35,13 +35,12 @@ namespace Valmebex.ATSMS.Remote.SMS
 
 			// initialize the more message to send flag
 			b = (byte)(a_byte - m_bytReplyPath - m_bytUserDataHeader - m_bytStatusReport);
-			// Takes bits 2-4 together, so bits 3 and 4 land here along with bit 2.
-			b = (byte)(b >> 2);
-			b = (byte)(b << 2);
+			// Bit 2 alone; bits 3 and 4 belong to neither this flag nor the message type.
+			b = (byte)(b & 0x04);
 			m_bytNoMoreMsgsToSend = b;
 
 			// initialize the message type flag
-			m_byteMessageType = (byte)(a_byte - m_bytReplyPath - m_bytUserDataHeader - m_bytStatusReport - m_bytNoMoreMsgsToSend);
+			m_byteMessageType = (byte)((a_byte - m_bytReplyPath - m_bytUserDataHeader - m_bytStatusReport - m_bytNoMoreMsgsToSend) & 0x03);
 		}
 	}
 }

@@ -30,9 +30,9 @@ namespace Valmebex.ATSMS.Remote.SMS
 			if (intDays > 0)
 			{
 				m_bytValidityPeriod = VPF.Releative;
-				// Relative period with 166 plus the day count, for example 2 days gives 168,
-				// written as "A8".
-				return string.Format("{0:X2}", 166 + intDays);
+				// Relative period with 166 plus the day count up to 30 days, for example 2 days
+				// gives 168, written as "A8"; beyond that 192 plus the weeks, rounded up, at most 255.
+				return string.Format("{0:X2}", intDays > 30 ? Math.Min(192 + (intDays + 6) / 7, 255) : 166 + intDays);
 			}
 			else
 			{
