@@ -381,8 +381,8 @@ namespace Valmebex.ATSMS.Remote.SMS
             length = 0;
 			String strEncodedString="";
 
-			// Shift value, used to make room for the incoming septet
-			int s7=1;
+			// Mask of the low bits of the next septet that fit into this octet
+			int mask=1;
 			// Number of bits that need to be stored for next iteration
 			int nb=1;
 
@@ -393,16 +393,16 @@ namespace Valmebex.ATSMS.Remote.SMS
             {
                 if (i < bytes.Length - 1)
 				{
-					s7 = 0;
+					mask = 0;
 					// Builds a mask of the low nb bits. For example, nb=3 gives 0b111.
 					for (int g = 0; g < nb; g++)
-						s7 |= (1 << g);
+						mask |= (1 << g);
 					// Packs the low nb bits of the next septet into the free top bits of this
 					// octet. The top nb bits here are always zero after the previous right shift,
 					// so += gives the same result as |=. This holds only while every encoded value
 					// fits in 7 bits. Example: septets 0x41, 0x42 with nb=1 give 0x41 + ((0x42 &
 					// 1) << 7) = 0x41.
-					bytes[i] += (byte)((bytes[i+1] & s7) << (8-nb));
+					bytes[i] += (byte)((bytes[i+1] & mask) << (8-nb));
 					
 					strEncodedString += String.Format("{0:X2}", bytes[i]);
 
@@ -611,20 +611,20 @@ namespace Valmebex.ATSMS.Remote.SMS
 
                 String strCenter = strPDU.Substring(index = index + 2, intCenterLength);
                 strCenter = SwitchPhoneNumber(strCenter, false);
-                byte SMSCF = Convert.ToByte(strPDU.Substring(index = index + intCenterLength, 2), 16);
-                Deliver deliverData = new Deliver(SMSCF);
+                byte firstOctet = Convert.ToByte(strPDU.Substring(index = index + intCenterLength, 2), 16);
+                Deliver deliverData = new Deliver(firstOctet);
                 // The sender address length counts digits. An odd count is rounded up to take in
                 // the 'F' filler nibble. Example: 0B (11 digits) reads 12 hex characters.
-                int intMessageLength = Convert.ToInt32(strPDU.Substring(index = index + 2, 2), 16);
-                byte receiverType = Convert.ToByte(strPDU.Substring(index = index + 2, 2), 16);
+                int intSenderLength = Convert.ToInt32(strPDU.Substring(index = index + 2, 2), 16);
+                byte senderType = Convert.ToByte(strPDU.Substring(index = index + 2, 2), 16);
 
                 typeOfAddress = new TypeOfAddress(ToA);
 
-                if ((intMessageLength % 2) != 0)
-                    intMessageLength++;
-                String receiver = strPDU.Substring(index=index + 2, intMessageLength);
-                m_strPhoneNumber = SwitchPhoneNumber(receiver, false);
-                string sProTo = strPDU.Substring(index=index + intMessageLength, 2);
+                if ((intSenderLength % 2) != 0)
+                    intSenderLength++;
+                String sender = strPDU.Substring(index=index + 2, intSenderLength);
+                m_strPhoneNumber = SwitchPhoneNumber(sender, false);
+                string sProTo = strPDU.Substring(index=index + intSenderLength, 2);
 
                 int nMsgCodingMode = Convert.ToInt32(strPDU.Substring(index=index + 2, 2), 16);
                 // The coding groups 00xx, 01xx and 1111 give the alphabet in bits 3-2 (00 7-bit
