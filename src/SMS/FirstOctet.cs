@@ -29,7 +29,7 @@ namespace Valmebex.ATSMS.Remote.SMS
 		public string Pack()
 		{
 			// Field order here must match the order Unpack reads back.
-			return string.Format("{0},{1},{2},{3}", new object[] { m_bytReplyPath.ToString(), m_bytUserDataHeader.ToString(), m_bytStatusReport.ToString(), m_byteMessageType.ToString() });
+			return string.Format("{0},{1},{2},{3}", m_bytReplyPath, m_bytUserDataHeader, m_bytStatusReport, m_byteMessageType);
 		}
 
 		public void Unpack(string s)
