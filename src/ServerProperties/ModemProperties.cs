@@ -9,7 +9,7 @@ namespace Valmebex.ATSMS.Remote.ServerProperties
     /// </summary>
     public abstract class ModemProperties : BaseProperties
     {
-        private float m_intSignalStrength;
+        private float m_SignalStrength;
         private string m_strOperatorName = ""; // eg: CellCom, Pelephone
         private string m_strRegistrationStatus = ""; // Searching/Registered/Denied
         public ModemProperties()
@@ -58,8 +58,8 @@ namespace Valmebex.ATSMS.Remote.ServerProperties
         [DefaultValue(0)]
         public float SignalStrength
         {
-            get { return m_intSignalStrength; }
-            set { m_intSignalStrength = value; }
+            get { return m_SignalStrength; }
+            set { m_SignalStrength = value; }
         }
 
         [DefaultValue("COM1")]
